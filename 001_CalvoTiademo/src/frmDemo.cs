@@ -100,7 +100,7 @@ namespace CalvoTia.demo {
 								                                          ref start, ref ret,len) > 0) {
 
        // check if there was a possible spelling error
-			  if(SpellTime.SpellWord(word, 1, ref how_wrong) == false) {
+			  if(SpellTime.SpellWord(word, 1, out how_wrong) == false) {
 			    // The header is written once, before the first misspelled word of this click.
 			    if(bad_words == 0)
 				    tbOutput.AppendText("Misspelled words: \n \n");
@@ -149,6 +149,8 @@ namespace CalvoTia.demo {
 	        buffer[198] = 'ὀ';
         buffer[199] = (char)0;    
         string msgStr = new string(buffer);
+        byte[] msgBytes = System.Text.Encoding.UTF8.GetBytes(msgStr);
+        f.Write(msgBytes, 0, msgBytes.Length);
 
         f.Close();
         return true;

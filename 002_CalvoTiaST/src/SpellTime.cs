@@ -145,7 +145,7 @@ namespace CalvoTia.ST
                     MessageBox.Show("Dictionary file not accessible: " + DictName);
                 return false;
             }
-            DataDict = MainDict + ".D";
+            DataDict = MainDict + ".d";
             TempString = MainDict + ".I";
             IndexFileLen = GetFileLength(TempString);
             // The header must be read first, because IsWideDict decides below the stream markers
@@ -1551,7 +1551,7 @@ namespace CalvoTia.ST
             // all-capitals mask.
             if (False(StFlags & STFLAG_USE_APOSTROPHE) && MaskWordLen >= 2 && (MaskWord[MaskWordLen - 1] == 's' || MaskWord[MaskWordLen - 1] == 'S') && MaskWord[MaskWordLen - 2] == '\'')
             {
-                CurWord = SetStrChar(CurWord, CurWordLen, (char)39);
+                CurWord = CurWord + "'";
                 if (AllLower)
                     CurWord = CurWord + "S";
                 else

@@ -154,12 +154,13 @@ namespace CalvoTia.ST
             else this.Location = new Point(e.DlgX, e.DlgY);
 
             // Bit 2 (Spanish) is tested before bits 16, 32 and 64, so it wins when more than one
-            // language bit is set. The Spanish branch leaves the title and Label2 in English.
+            // language bit is set. The Spanish branch leaves the title in English.
             this.spanish = ((e.StFlags & 2) != 0) ? true : false;
 
             if (spanish)
             {
                 this.Label1.Text = "Corrección para -->  " + e.CurInputWord;
+                this.Label2.Text = "no se encontró en el diccionario.";
                 this.Ignore.Text = "Ignorar";
                 this.IgnoreAll.Text = "Ignorar todos";
                 this.Change.Text = "Cambiar";

@@ -1,0 +1,1 @@
+,ad,ah,am,an,as,at,ax,ay,be,by,cc,co,cs,dc,do,eh,em,es,fm,gi,go,ha,he,hi,ho,id,if,ii,in,is,it,iv,ix,ko,ma,md,me,mi,mo,mr,ms,mu,my,ne,no,nw,of,oh,ok,on,or,os,ox,pa,pi,pr,re,sc,so,sw,tb,to,tv,un,up,us,va,vd,vi,we,xi,xv,xx,
