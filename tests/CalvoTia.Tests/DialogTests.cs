@@ -187,7 +187,11 @@ namespace CalvoTia.Tests
                 Assert.True(st.StResetUserDict(own, ref old));
                 Assert.Equal(other, old);
                 Assert.True(Silent(st, "zzyzx", out result));
+                st.ToUserDict("zzyzy");
+                Assert.True(st.StResetUserDict(null, ref old));
+                Assert.Equal(own, old);
                 Assert.True(Silent(new SpellTime(dict, 0), "zzyzx", out result));
+                Assert.True(Silent(new SpellTime(dict, 0), "zzyzy", out result));
 
                 Assert.True(st.StDelUserWord("zzyzx"));
                 Assert.False(Silent(st, "zzyzx", out result));
