@@ -24,23 +24,15 @@ namespace CalvoTia.Tests
             return result & ~SpellTime.ST_REFRESH;
         }
 
-        private static bool Silent(SpellTime st, string word, out int result)
-        {
-            return st.SpellWord(word, 0, out result);
-        }
-
         [Fact]
-        public void DialogShowsTheWordAndItsSuggestions()
+        public void DialogShowsTheSuggestions()
         {
-            string[] labels = null;
             object[] items = null;
             Check(new SpellTime(), "Thsi", f =>
             {
-                labels = new[] { f.Controls["Label1"].Text, f.Controls["Label2"].Text };
                 items = ((ComboBox)f.Controls["Box"]).Items.Cast<object>().ToArray();
                 Windows.Press("Ignore")(f);
             });
-            Assert.Equal(new[] { "The word 'Thsi'", "was not found in the dictionary." }, labels);
             Assert.Equal("This", items[0]);
             Assert.Equal(SpellTime.ST_MAX_SUG_WORDS, items.Length);
         }
@@ -51,9 +43,9 @@ namespace CalvoTia.Tests
             SpellTime st = new SpellTime();
             int result;
             Assert.Equal(SpellTime.ST_IGNORE, Check(st, "tset", Windows.Press("Ignore")));
-            Assert.False(Silent(st, "tset", out result));
+            Assert.False(st.SpellWord("tset", 0, out result));
             Assert.Equal(SpellTime.ST_IGNORE | SpellTime.ST_ALL, Check(st, "tset", Windows.Press("IgnoreAll")));
-            Assert.True(Silent(st, "Tset", out result));
+            Assert.True(st.SpellWord("Tset", 0, out result));
         }
 
         [Fact]
@@ -66,7 +58,7 @@ namespace CalvoTia.Tests
             Assert.Equal("Tiss", st.StGetReplacement());
             Assert.Equal("Tiss", st.StGetAlternateWord(-1));
             int result;
-            Assert.False(Silent(st, "Thsi", out result));
+            Assert.False(st.SpellWord("Thsi", 0, out result));
             Assert.Equal(0, result);
         }
 
@@ -90,7 +82,7 @@ namespace CalvoTia.Tests
             Assert.Equal(SpellTime.ST_REPLACE | SpellTime.ST_ALL, Check(st, "Jonh's", Windows.Enter("John's", "ChangeAll")));
             Assert.Equal("John's", st.StGetReplacement());
             int result;
-            Assert.False(Silent(st, "JONH'S", out result));
+            Assert.False(st.SpellWord("JONH'S", 0, out result));
             Assert.Equal(SpellTime.ST_REPLACE, result);
             Assert.Equal("JOHN'S", st.StGetReplacement());
         }
@@ -107,7 +99,7 @@ namespace CalvoTia.Tests
                 doubleClick.Invoke(f.Controls["Box"], new object[] { EventArgs.Empty });
             });
             Assert.Equal(SpellTime.ST_REPLACE | SpellTime.ST_ALL, result);
-            Assert.False(Silent(st, "thsi", out result));
+            Assert.False(st.SpellWord("thsi", 0, out result));
             Assert.Equal("this", st.StGetReplacement());
         }
 
@@ -117,7 +109,7 @@ namespace CalvoTia.Tests
             SpellTime st = new SpellTime();
             int result;
             Assert.Equal(SpellTime.ST_ADD, Check(st, "zzyzx", Windows.Press("Add")));
-            Assert.True(Silent(st, "zzyzx", out result));
+            Assert.True(st.SpellWord("zzyzx", 0, out result));
             Assert.Equal(SpellTime.ST_EXIT, Check(st, "Thsi", Windows.Press("Cancel")));
         }
 
@@ -152,13 +144,13 @@ namespace CalvoTia.Tests
             int result;
             st.ToSpellHist("tset", 'I', "");
             st.ToSpellHist("thsi", 'R', "this");
-            Assert.True(Silent(st, "tset", out result));
-            Assert.False(Silent(st, "Thsi", out result));
+            Assert.True(st.SpellWord("tset", 0, out result));
+            Assert.False(st.SpellWord("Thsi", 0, out result));
             Assert.Equal(SpellTime.ST_REPLACE, result);
             Assert.Equal("This", st.StGetReplacement());
             st.StClearHist();
-            Assert.False(Silent(st, "tset", out result));
-            Assert.False(Silent(st, "Thsi", out result));
+            Assert.False(st.SpellWord("tset", 0, out result));
+            Assert.False(st.SpellWord("Thsi", 0, out result));
             Assert.Equal(0, result);
         }
 
@@ -176,26 +168,26 @@ namespace CalvoTia.Tests
                 SpellTime st = new SpellTime(dict, 0);
                 int result;
                 st.ToUserDict("zzyzx");
-                Assert.True(Silent(st, "zzyzx", out result));
-                Assert.False(Silent(st, "zzyzz", out result));
+                Assert.True(st.SpellWord("zzyzx", 0, out result));
+                Assert.False(st.SpellWord("zzyzz", 0, out result));
                 Assert.Contains("zzyzx", Windows.Suggestions(st));
 
                 string old = null;
                 Assert.True(st.StResetUserDict(other, ref old));
                 Assert.Equal(own, old);
-                Assert.False(Silent(st, "zzyzx", out result));
+                Assert.False(st.SpellWord("zzyzx", 0, out result));
                 Assert.True(st.StResetUserDict(own, ref old));
                 Assert.Equal(other, old);
-                Assert.True(Silent(st, "zzyzx", out result));
+                Assert.True(st.SpellWord("zzyzx", 0, out result));
                 st.ToUserDict("zzyzy");
                 Assert.True(st.StResetUserDict(null, ref old));
                 Assert.Equal(own, old);
-                Assert.True(Silent(new SpellTime(dict, 0), "zzyzx", out result));
-                Assert.True(Silent(new SpellTime(dict, 0), "zzyzy", out result));
+                Assert.True(new SpellTime(dict, 0).SpellWord("zzyzx", 0, out result));
+                Assert.True(new SpellTime(dict, 0).SpellWord("zzyzy", 0, out result));
 
                 Assert.True(st.StDelUserWord("zzyzx"));
-                Assert.False(Silent(st, "zzyzx", out result));
-                Assert.False(Silent(new SpellTime(dict, 0), "zzyzx", out result));
+                Assert.False(st.SpellWord("zzyzx", 0, out result));
+                Assert.False(new SpellTime(dict, 0).SpellWord("zzyzx", 0, out result));
             }
             finally
             {
@@ -204,6 +196,7 @@ namespace CalvoTia.Tests
         }
 
         [Theory]
+        [InlineData(0, "Ignore", "The word 'tset'", "was not found in the dictionary.")]
         [InlineData(SpellTime.STFLAG_SPANISH_DLG, "Ignorar", "Corrección para -->  tset", "no se encontró en el diccionario.")]
         [InlineData(SpellTime.STFLAG_DUTCH_DLG, "&Doorgaan", "Het woord 'tset'", "komt niet voor in de woordenlijst")]
         [InlineData(SpellTime.STFLAG_GERMAN_DLG, "Ig&norieren", "Das Wort 'tset'", "komt nicht vor im Wörterbuch")]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CalvoTia.ST;
@@ -43,7 +44,7 @@ namespace CalvoTia.Tests
 
         private void Tick(object sender, EventArgs e)
         {
-            foreach (Form f in new List<Form>(FormsOpen()))
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!f.Modal || !f.Visible)
                     continue;
@@ -63,12 +64,6 @@ namespace CalvoTia.Tests
                 }
                 return;
             }
-        }
-
-        private static IEnumerable<Form> FormsOpen()
-        {
-            foreach (Form f in Application.OpenForms)
-                yield return f;
         }
 
         public static Action<Form> Press(string button)
