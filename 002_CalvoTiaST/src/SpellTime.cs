@@ -125,7 +125,7 @@ namespace CalvoTia.ST
         private bool SpellInit(string DictName, int flags)
         {
             int i, j;
-            System.IO.BinaryReader rdr;
+            System.IO.BinaryReader rdr = null;
             System.IO.StreamReader sr;
             bool emptyName;
 
@@ -165,6 +165,7 @@ namespace CalvoTia.ST
             }
             catch
             {
+                if (rdr != null) rdr.Close();
                 MessageBox.Show("Error reading the character set from the dictionary file");
                 return false;
             }
@@ -200,6 +201,7 @@ namespace CalvoTia.ST
                     }
                     catch
                     {
+                        rdr.Close();
                         MessageBox.Show("Error reading the index pointers from the dictionary file");
                         return false;
                     }
@@ -213,6 +215,7 @@ namespace CalvoTia.ST
                     }
                     catch
                     {
+                        rdr.Close();
                         MessageBox.Show("Error reading the index sizes from the dictionary file");
                         return false;
                     }
@@ -226,6 +229,7 @@ namespace CalvoTia.ST
                     }
                     catch
                     {
+                        rdr.Close();
                         MessageBox.Show("Error reading the index break data from the dictionary file");
                         return false;
                     }
@@ -274,7 +278,7 @@ namespace CalvoTia.ST
             StVowelIdx2[6] = 25;
             // For the 54-character layout with upper case first and lower case starting at index
             // 26, each vowel code is repeated 26 codes higher, so both cases count as vowels.
-            if (StSize == 54 && UprChar[0] == 'A' && UprChar[26] == 'a')
+            if (StSize == 55 && UprChar[0] == 'A' && UprChar[26] == 'a')
             {
                 for (i = 0; i < StTotalVowels; i++)
                     StVowelIdx2[i + 7] = (byte)(StVowelIdx2[i] + 26);
@@ -693,7 +697,7 @@ namespace CalvoTia.ST
             ushort[] TempWord = new ushort[100];
             ushort[] MemPtr;
             ushort CurChar;
-            System.IO.BinaryReader rdr;
+            System.IO.BinaryReader rdr = null;
             int dwords;
             string sss;
 
@@ -711,6 +715,10 @@ namespace CalvoTia.ST
                 return STD_FOUND;
             if (CheckWordLen <= 2)
                 return (STD_NOT_FOUND);
+            // Characters outside the loaded lower-case span have no dictionary code.
+            for (i = 0; i < CheckWordLen; i++)
+                if (CheckWord[i] < BaseLwrChar || CheckWord[i] > LastLwrChar)
+                    return STD_NOT_FOUND;
             // Put removed first two ushorts back on
             for (i = 2; i < CheckWordLen; i++)
             {
@@ -784,6 +792,7 @@ namespace CalvoTia.ST
                         }
                         catch
                         {
+                            if (rdr != null) rdr.Close();
                             MessageBox.Show("Error reading the main dictionary", "SpellDict");
                             return -1;
                         }
@@ -1266,7 +1275,7 @@ namespace CalvoTia.ST
         private bool ReadDictRev(string IndexFileName)
         {
             int headerLen;
-            System.IO.BinaryReader rdr;
+            System.IO.BinaryReader rdr = null;
             int nameLen = 16;
             // The header sits at the end of the .I file: a 16-byte name, a revision int, a
             // wide-dictionary int and 100 more bytes. That makes 124 bytes, read from the end.
@@ -1279,6 +1288,7 @@ namespace CalvoTia.ST
             }
             catch
             {
+                if (rdr != null) rdr.Close();
                 MessageBox.Show("Error positioning at the index header", "ReadDictRev");
                 return false;
             }
@@ -1291,6 +1301,7 @@ namespace CalvoTia.ST
             }
             catch
             {
+                rdr.Close();
                 MessageBox.Show("Error reading the index header", "ReadDictRev");
                 return false;
             }
@@ -1299,12 +1310,14 @@ namespace CalvoTia.ST
             // "SpellTime".
             if (name != "SpellTime")
             {
+                rdr.Close();
                 MessageBox.Show("Invalid dictionary file", "ReadDictRev");
                 return false;
             }
             // Only revisions 0 and 1 are accepted.
             if (RevId > 1)
             {
+                rdr.Close();
                 MessageBox.Show("Invalid dictionary file version", "ReadDictRev");
                 return false;
             }

@@ -96,6 +96,8 @@ namespace CalvoTia.Tests
             Assert.True(st.SpellWord("x", 0, out result));
             Assert.True(st.SpellWord("am", 0, out result));
             Assert.False(st.SpellWord("zz", 0, out result));
+            Assert.False(st.SpellWord("café", 0, out result));
+            Assert.False(st.SpellWord("rock&roll", 0, out result));
             Assert.False(st.SpellWord("zzyzx", 0, out result));
             st.ToUserDict("zzyzx");
             Assert.True(st.SpellWord("zzyzx", 0, out result));
