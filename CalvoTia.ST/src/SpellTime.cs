@@ -595,7 +595,7 @@ namespace CalvoTia.ST
                     char InChar = System.Char.ToLower(AscWord[i]);
                     LwrWord += InChar;
                 }
-                if ((d = SpellDict(LwrWord, InLen, 1)) == STD_FOUND)
+                if ((d = SpellDict(LwrWord, InLen, ST_GET_ALTERNATES)) == STD_FOUND)
                 {
                     ResultCode = StResult;
                     return true;
@@ -701,9 +701,9 @@ namespace CalvoTia.ST
             int dwords;
             string sss;
 
-            // Returns -1, the same value as STD_ERROR, while no dictionary is loaded.
+            // Returns STD_ERROR while no dictionary is loaded.
             if (!StInitialized)
-                return -1;
+                return STD_ERROR;
             TotalSugWords = 0;
             mustMatch = ((flags & ST_GET_ALTERNATES) == 0) ? false : true;
             if (CheckWordLen == 0)
@@ -794,7 +794,7 @@ namespace CalvoTia.ST
                         {
                             if (rdr != null) rdr.Close();
                             MessageBox.Show("Error reading the main dictionary", "SpellDict");
-                            return -1;
+                            return STD_ERROR;
                         }
                         IndexLoc[b, c] = ST_MEM;
                     }

@@ -153,9 +153,9 @@ namespace CalvoTia.ST
             }
             else this.Location = new Point(e.DlgX, e.DlgY);
 
-            // Bit 2 (Spanish) is tested before bits 16, 32 and 64, so it wins when more than one
-            // language bit is set. The Spanish branch leaves the title in English.
-            this.spanish = ((e.StFlags & 2) != 0) ? true : false;
+            // The Spanish flag is tested before the Dutch, German and French flags, so it wins when
+            // more than one language flag is set. The Spanish branch leaves the title in English.
+            this.spanish = (e.StFlags & SpellTime.STFLAG_SPANISH_DLG) != 0;
 
             if (spanish)
             {
@@ -170,7 +170,7 @@ namespace CalvoTia.ST
             }
             else
             {
-                if ((e.StFlags & 16) != 0)
+                if ((e.StFlags & SpellTime.STFLAG_DUTCH_DLG) != 0)
                 {
                     this.Text = "Spellingscontrole";
                     this.LabelSuggestion.Text = "&Suggesties:";
@@ -185,7 +185,7 @@ namespace CalvoTia.ST
                 }
                 else
                 {
-                    if ((e.StFlags & 32) != 0)
+                    if ((e.StFlags & SpellTime.STFLAG_GERMAN_DLG) != 0)
                     {
                         this.Text = "Rechtschreibung";
                         this.LabelSuggestion.Text = "Vor&schläge:";
@@ -200,7 +200,7 @@ namespace CalvoTia.ST
                     }
                     else
                     {
-                        if ((e.StFlags & 64) != 0)
+                        if ((e.StFlags & SpellTime.STFLAG_FRENCH_DLG) != 0)
                         {
                             this.Text = "Orthographe";
                             this.LabelSuggestion.Text = "S&uggestions :";
@@ -256,8 +256,8 @@ namespace CalvoTia.ST
             this.DialogResult = DialogResult.None;
             // StResult is built up with OR and never cleared here, so any bits already set stay
             // set.
-            e.StResult |= 1;
-            e.StResult |= 256;
+            e.StResult |= SpellTime.ST_IGNORE;
+            e.StResult |= SpellTime.ST_ALL;
             this.DialogResult = DialogResult.OK;
         }
 
@@ -265,9 +265,9 @@ namespace CalvoTia.ST
         {
             Change_Click(sender, ev);
             // Change_Click sets OK only when the replacement text is non-empty, so an empty box
-            // leaves the dialog open and bit 256 is never added on its own.
+            // leaves the dialog open and ST_ALL is never added on its own.
             if (DialogResult == DialogResult.OK)
-                e.StResult |= 256;
+                e.StResult |= SpellTime.ST_ALL;
         }
 
         private void Change_Click(object sender, EventArgs ev)
@@ -278,11 +278,11 @@ namespace CalvoTia.ST
             e.StReplace = this.Box.Text;
             if (e.StReplace.Length == 0)
                 return;
-            // Bit 128 marks text the user typed or edited, or any text when there are no
-            // suggestions; bit 2 marks a suggestion taken exactly as listed.
+            // ST_INPUT marks text the user typed or edited, or any text when there are no
+            // suggestions; ST_REPLACE marks a suggestion taken exactly as listed.
             if (e.TotalSugWords == 0 || e.StReplace != (string) this.Box.SelectedItem)
-                e.StResult |= 128;
-            else e.StResult |= 2;
+                e.StResult |= SpellTime.ST_INPUT;
+            else e.StResult |= SpellTime.ST_REPLACE;
 
             this.DialogResult = DialogResult.OK;
         }
@@ -290,20 +290,20 @@ namespace CalvoTia.ST
         private void Add_Click(object sender, EventArgs ev)
         {
             this.DialogResult = DialogResult.None;
-            e.StResult |= 64;
+            e.StResult |= SpellTime.ST_ADD;
             this.DialogResult = DialogResult.OK;
         }
 
         private void Ignore_Click(object sender, EventArgs ev)
         {
             this.DialogResult = DialogResult.None;
-            e.StResult |= 1;
+            e.StResult |= SpellTime.ST_IGNORE;
             this.DialogResult = DialogResult.OK;
         }
 
         private void Cancel_Click(object sender, EventArgs ev)
         {
-            e.StResult |= 32;
+            e.StResult |= SpellTime.ST_EXIT;
             this.DialogResult = DialogResult.Cancel;
         }
 

@@ -100,28 +100,28 @@ namespace CalvoTia.demo {
 								                                          ref start, ref ret,len) > 0) {
 
        // check if there was a possible spelling error
-			  if(SpellTime.SpellWord(word, 1, out how_wrong) == false) {
+			  if(SpellTime.SpellWord(word, SpellTime.ST_INTERACTIVE, out how_wrong) == false) {
 			    // The header is written once, before the first misspelled word of this click.
 			    if(bad_words == 0)
 				    tbOutput.AppendText("Misspelled words: \n \n");
 				    tbOutput.AppendText("\n");
 				    tbOutput.AppendText("Word: " + word + "\n");
             // the word may be misspelled, so there are some 'suggested' replacements
-            if(True(how_wrong & 130))
+            if(True(how_wrong & (SpellTime.ST_REPLACE | SpellTime.ST_INPUT)))
 					    tbOutput.AppendText("   Replacement word: "+SpellTime.StGetReplacement()+"\n");
-            // Bit 1 means the word was ignored; bit 256 together with it marks the choice as
+            // ST_IGNORE means the word was ignored; ST_ALL together with it marks the choice as
             // applying to every occurrence.
-            if(True(how_wrong & 1)) {
-				      if(True(how_wrong & 256))
+            if(True(how_wrong & SpellTime.ST_IGNORE)) {
+				      if(True(how_wrong & SpellTime.ST_ALL))
 					      tbOutput.AppendText("   Ignored All\n");
             else
 					    tbOutput.AppendText("   Ignored \n");
             }
-           // Change All is reported only when both the change bit 2 and the "all" bit 256 are set;
-           // a single change shows only as a replacement.
-           if(True(how_wrong & 2) && True(how_wrong & 256))
+           // Change All is reported only when both ST_REPLACE and ST_ALL are set; a single change
+           // shows only as a replacement.
+           if(True(how_wrong & SpellTime.ST_REPLACE) && True(how_wrong & SpellTime.ST_ALL))
 				     tbOutput.AppendText("   Change All\n");
-           if(True(how_wrong & 64))
+           if(True(how_wrong & SpellTime.ST_ADD))
 				     tbOutput.AppendText("   Added to the user dictionary\n");
 			     tbOutput.AppendText("   Number of suggested words: "+SpellTime.StGetAlternateWordCount().ToString()+"\n");
            tbOutput.AppendText("\n");
