@@ -681,8 +681,7 @@ namespace CalvoTia.ST
             int f = 0;
             int FirstLev1Idx = 0;
             int SecondLev1Idx;
-            int CurWordLen = 0;
-            int LastLev1, CurLev1, CurLev = -1;
+            int BestMatchIdx, BestMatchCount = -1;
             int[] CurSegIdx = new int[11];
             int[] SugWordMatch = new int[ST_MAX_SUG_WORDS];
             bool done, isnl, mustMatch;
@@ -699,7 +698,7 @@ namespace CalvoTia.ST
             ushort CurChar;
             System.IO.BinaryReader rdr = null;
             int dwords;
-            string sss;
+            string FirstWord;
 
             // Returns STD_ERROR while no dictionary is loaded.
             if (!StInitialized)
@@ -730,7 +729,7 @@ namespace CalvoTia.ST
             // minimum shorter length compared in UpdateAltWordList. A 10-letter word needs 10 * 6
             // / 10 = 6.
             ForceIdx = CheckWordLen * 6 / 10;
-            LastLev1 = CurLev1 = -1;
+            BestMatchIdx = -1;
             CurChar = CheckWord[0];
             // Rows of the segment tables are zero-based, so the first letter's code has one taken
             // off, while the column uses the second letter's code as it is. This is why
@@ -917,7 +916,7 @@ namespace CalvoTia.ST
                                     break;
                                 continue;
                             }
-                            UpdateAltWordList(CheckWord, TestWordStr, SugWordMatch, CurSegIdx, ref CurLev, ref LastLev1, ForceIdx, foundFirst, foundSecond, 0);
+                            UpdateAltWordList(CheckWord, TestWordStr, SugWordMatch, CurSegIdx, ref BestMatchCount, ref BestMatchIdx, ForceIdx, foundFirst, foundSecond, 0);
                         }
                     }
                 }
@@ -969,13 +968,13 @@ namespace CalvoTia.ST
             // slots. The best-scoring slot is then swapped into position 0 so the dialog offers it
             // first.
             if (mustMatch)
-                SuggestFromUserDict(CheckWord, SugWordMatch, CurSegIdx, ref CurLev, ref LastLev1, ForceIdx, foundFirst, foundSecond);
+                SuggestFromUserDict(CheckWord, SugWordMatch, CurSegIdx, ref BestMatchCount, ref BestMatchIdx, ForceIdx, foundFirst, foundSecond);
             if (mustMatch && TotalSugWords > 0)
-                if (LastLev1 > 0)
+                if (BestMatchIdx > 0)
                 {
-                    sss = SugWord[0];
-                    SugWord[0] = SugWord[LastLev1];
-                    SugWord[LastLev1] = sss;
+                    FirstWord = SugWord[0];
+                    SugWord[0] = SugWord[BestMatchIdx];
+                    SugWord[BestMatchIdx] = FirstWord;
                 }
             return STD_NOT_FOUND;
         }

@@ -22,14 +22,14 @@ namespace CalvoTia.ST
         private Button Ignore;
         private Button Change;
         private Container components = null;
-        private SpellTime e;
+        private SpellTime spellTime;
         private bool spanish;
 
         public spldlg_suggest(SpellTime parent)
         {
             // Keep the parent before InitializeComponent, because the Load and Move handlers read
             // and write its fields.
-            e = parent;
+            spellTime = parent;
             InitializeComponent();
         }
 
@@ -146,20 +146,20 @@ namespace CalvoTia.ST
 
             // A DlgX of -1 means no position has been saved yet, so the form's own starting
             // position is recorded; later showings reopen at the saved spot.
-            if (e.DlgX == -1)
+            if (spellTime.DlgX == -1)
             {
-                e.DlgX = this.Left;
-                e.DlgY = this.Top;
+                spellTime.DlgX = this.Left;
+                spellTime.DlgY = this.Top;
             }
-            else this.Location = new Point(e.DlgX, e.DlgY);
+            else this.Location = new Point(spellTime.DlgX, spellTime.DlgY);
 
             // The Spanish flag is tested before the Dutch, German and French flags, so it wins when
             // more than one language flag is set. The Spanish branch leaves the title in English.
-            this.spanish = (e.StFlags & SpellTime.STFLAG_SPANISH_DLG) != 0;
+            this.spanish = (spellTime.StFlags & SpellTime.STFLAG_SPANISH_DLG) != 0;
 
             if (spanish)
             {
-                this.Label1.Text = "Corrección para -->  " + e.CurInputWord;
+                this.Label1.Text = "Corrección para -->  " + spellTime.CurInputWord;
                 this.Label2.Text = "no se encontró en el diccionario.";
                 this.Ignore.Text = "Ignorar";
                 this.IgnoreAll.Text = "Ignorar todos";
@@ -170,11 +170,11 @@ namespace CalvoTia.ST
             }
             else
             {
-                if ((e.StFlags & SpellTime.STFLAG_DUTCH_DLG) != 0)
+                if ((spellTime.StFlags & SpellTime.STFLAG_DUTCH_DLG) != 0)
                 {
                     this.Text = "Spellingscontrole";
                     this.LabelSuggestion.Text = "&Suggesties:";
-                    this.Label1.Text = "Het woord '" + e.CurInputWord + "'";
+                    this.Label1.Text = "Het woord '" + spellTime.CurInputWord + "'";
                     this.Label2.Text = "komt niet voor in de woordenlijst";
                     this.Ignore.Text = "&Doorgaan";
                     this.IgnoreAll.Text = "&Alles negeren";
@@ -185,11 +185,11 @@ namespace CalvoTia.ST
                 }
                 else
                 {
-                    if ((e.StFlags & SpellTime.STFLAG_GERMAN_DLG) != 0)
+                    if ((spellTime.StFlags & SpellTime.STFLAG_GERMAN_DLG) != 0)
                     {
                         this.Text = "Rechtschreibung";
                         this.LabelSuggestion.Text = "Vor&schläge:";
-                        this.Label1.Text = "Das Wort '" + e.CurInputWord + "'";
+                        this.Label1.Text = "Das Wort '" + spellTime.CurInputWord + "'";
                         this.Label2.Text = "komt nicht vor im Wörterbuch";
                         this.Ignore.Text = "Ig&norieren";
                         this.IgnoreAll.Text = "Ni&e ändern";
@@ -200,11 +200,11 @@ namespace CalvoTia.ST
                     }
                     else
                     {
-                        if ((e.StFlags & SpellTime.STFLAG_FRENCH_DLG) != 0)
+                        if ((spellTime.StFlags & SpellTime.STFLAG_FRENCH_DLG) != 0)
                         {
                             this.Text = "Orthographe";
                             this.LabelSuggestion.Text = "S&uggestions :";
-                            this.Label1.Text = "Le '" + e.CurInputWord + "'";
+                            this.Label1.Text = "Le '" + spellTime.CurInputWord + "'";
                             this.Label2.Text = "de mot ; n'a pas été trouvé dans le dictionnaire";
                             this.Ignore.Text = "&Ignorer";
                             this.IgnoreAll.Text = "Ignor&er toujours";
@@ -215,7 +215,7 @@ namespace CalvoTia.ST
                         }
                         else
                         {
-                            this.Label1.Text = "The word '" + e.CurInputWord + "'";
+                            this.Label1.Text = "The word '" + spellTime.CurInputWord + "'";
                             this.Label2.Text = "was not found in the dictionary.";
                         }
                     }
@@ -224,15 +224,15 @@ namespace CalvoTia.ST
 
             // Only the first TotalSugWords entries of SugWord are shown, so that count must not
             // exceed the array's length.
-            for (iWord = 0; iWord < e.TotalSugWords; ++iWord)
-                this.Box.Items.Add(e.SugWord[iWord]);
+            for (iWord = 0; iWord < spellTime.TotalSugWords; ++iWord)
+                this.Box.Items.Add(spellTime.SugWord[iWord]);
         }
 
         private void spldlg_suggest_Activated(object sender, EventArgs ev)
         {
             // Activated fires each time the window regains focus, so the first suggestion is
             // selected again after every switch back.
-            if (e.TotalSugWords > 0)
+            if (spellTime.TotalSugWords > 0)
             {
                 this.Box.SelectedIndex = 0;
                 this.Box.Focus();
@@ -246,8 +246,8 @@ namespace CalvoTia.ST
             // skipping those keeps the saved position from being overwritten.
             if (this.Visible)
             {
-                e.DlgX = this.Left;
-                e.DlgY = this.Top;
+                spellTime.DlgX = this.Left;
+                spellTime.DlgY = this.Top;
             }
         }
 
@@ -256,8 +256,8 @@ namespace CalvoTia.ST
             this.DialogResult = DialogResult.None;
             // StResult is built up with OR and never cleared here, so any bits already set stay
             // set.
-            e.StResult |= SpellTime.ST_IGNORE;
-            e.StResult |= SpellTime.ST_ALL;
+            spellTime.StResult |= SpellTime.ST_IGNORE;
+            spellTime.StResult |= SpellTime.ST_ALL;
             this.DialogResult = DialogResult.OK;
         }
 
@@ -267,7 +267,7 @@ namespace CalvoTia.ST
             // Change_Click sets OK only when the replacement text is non-empty, so an empty box
             // leaves the dialog open and ST_ALL is never added on its own.
             if (DialogResult == DialogResult.OK)
-                e.StResult |= SpellTime.ST_ALL;
+                spellTime.StResult |= SpellTime.ST_ALL;
         }
 
         private void Change_Click(object sender, EventArgs ev)
@@ -275,14 +275,14 @@ namespace CalvoTia.ST
             // Reset to None first so that the early return below keeps the dialog open instead of
             // keeping a result from an earlier click.
             this.DialogResult = DialogResult.None;
-            e.StReplace = this.Box.Text;
-            if (e.StReplace.Length == 0)
+            spellTime.StReplace = this.Box.Text;
+            if (spellTime.StReplace.Length == 0)
                 return;
             // ST_INPUT marks text the user typed or edited, or any text when there are no
             // suggestions; ST_REPLACE marks a suggestion taken exactly as listed.
-            if (e.TotalSugWords == 0 || e.StReplace != (string) this.Box.SelectedItem)
-                e.StResult |= SpellTime.ST_INPUT;
-            else e.StResult |= SpellTime.ST_REPLACE;
+            if (spellTime.TotalSugWords == 0 || spellTime.StReplace != (string) this.Box.SelectedItem)
+                spellTime.StResult |= SpellTime.ST_INPUT;
+            else spellTime.StResult |= SpellTime.ST_REPLACE;
 
             this.DialogResult = DialogResult.OK;
         }
@@ -290,20 +290,20 @@ namespace CalvoTia.ST
         private void Add_Click(object sender, EventArgs ev)
         {
             this.DialogResult = DialogResult.None;
-            e.StResult |= SpellTime.ST_ADD;
+            spellTime.StResult |= SpellTime.ST_ADD;
             this.DialogResult = DialogResult.OK;
         }
 
         private void Ignore_Click(object sender, EventArgs ev)
         {
             this.DialogResult = DialogResult.None;
-            e.StResult |= SpellTime.ST_IGNORE;
+            spellTime.StResult |= SpellTime.ST_IGNORE;
             this.DialogResult = DialogResult.OK;
         }
 
         private void Cancel_Click(object sender, EventArgs ev)
         {
-            e.StResult |= SpellTime.ST_EXIT;
+            spellTime.StResult |= SpellTime.ST_EXIT;
             this.DialogResult = DialogResult.Cancel;
         }
 

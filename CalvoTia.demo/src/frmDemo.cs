@@ -80,24 +80,24 @@ namespace CalvoTia.demo {
 
 
     protected void BtnSpellCheck_Click(object sender, System.EventArgs e) {
-		  string in_header = tbInput.Text;
+		  string in_text = tbInput.Text;
 		  string word;
 
 		  // Parsing restarts at the start of the text on every click, but tbOutput is never
 		  // cleared, so results from earlier clicks stay above the new ones.
 		  int start = 0;
-		  int len = in_header.Length;
-		  int ret = 0, how_wrong = 0;
+		  int len = in_text.Length;
+		  int cur_index = 0, how_wrong = 0;
 		  int words_read, bad_words;
        
-		  // StParseLine fills word and advances start through the ref arguments; the loop ends
-		  // when it returns zero or less.
+		  // StParseLine fills word and start and advances cur_index through the ref arguments; the
+		  // loop ends when it returns zero or less.
 		  word = "";
 		  words_read = bad_words = 0;
   
        // loop for every word in the input text
-		  while(SpellTime.StParseLine(in_header, ref word, 
-								                                          ref start, ref ret,len) > 0) {
+		  while(SpellTime.StParseLine(in_text, ref word, 
+								                                          ref start, ref cur_index,len) > 0) {
 
        // check if there was a possible spelling error
 			  if(SpellTime.SpellWord(word, SpellTime.ST_INTERACTIVE, out how_wrong) == false) {
