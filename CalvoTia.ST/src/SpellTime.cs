@@ -184,7 +184,7 @@ namespace CalvoTia.ST
                 // Narrow dictionaries keep characters, level markers and the two stream markers
                 // inside one byte, so the number of nesting levels shrinks as the character set
                 // grows. With StSize 55: 252 / 55 = 4, and 4 - 2 = 2 levels.
-                StMaxLevels = (int)((255 - 3) / (int)StSize) - 2;
+                StMaxLevels = (255 - 3) / StSize - 2;
             }
             IndexPtr = new int[StSize, StSize];
             DictData = new ushort[StSize, StSize][];
@@ -704,7 +704,7 @@ namespace CalvoTia.ST
             if (!StInitialized)
                 return STD_ERROR;
             TotalSugWords = 0;
-            mustMatch = ((flags & ST_GET_ALTERNATES) == 0) ? false : true;
+            mustMatch = (flags & ST_GET_ALTERNATES) != 0;
             if (CheckWordLen == 0)
                 return STD_NOT_FOUND;
             if (CheckWordLen > ST_MAX_WORD_LEN)
@@ -854,7 +854,7 @@ namespace CalvoTia.ST
                                     isnl = true;
                                     break;
                                 }
-                                else if (CurChar > (int)StSize)
+                                else if (CurChar > StSize)
                                 {
                                     // Markers above StSize but at or below (StMaxLevels + 1) *
                                     // StSize give a nesting level a = (CurChar - 1) / StSize. A
@@ -866,7 +866,7 @@ namespace CalvoTia.ST
                                         CurSegIdx[a] = MemStrLen;
                                     else
                                         MemStrLen = CurSegIdx[a];
-                                    f = (int)a;
+                                    f = a;
                                     done = false;
                                 }
                                 else
@@ -1006,7 +1006,7 @@ namespace CalvoTia.ST
                     UpdateAltWordList(CheckWord, AscWord, SugWordMatch, LevelIdx, ref BestMatchCount,
                         ref BestMatchIdx, MinMatch, FirstIsVowel, SecondIsVowel, 4);
                 }
-                start = (int)p + 1;
+                start = p + 1;
             }
             return true;
         }
@@ -1080,7 +1080,7 @@ namespace CalvoTia.ST
                         {
                             if (SugWordMatch[k] < c)
                             {
-                                h = (int)k;
+                                h = k;
                                 break;
                             }
                         }
@@ -1135,8 +1135,7 @@ namespace CalvoTia.ST
                 return false;
             // The word is matched in the stored form, lower-cased with its first letter raised and
             // a comma added. WordLen counts the comma so Remove also takes the separator.
-            NewWord = CurWord;
-            NewWord = StStrLwr(NewWord);
+            NewWord = StStrLwr(CurWord);
             NewWord += ",";
             WordLen++;
             if (NewWord[0] == '\'' && False(StFlags & STFLAG_USE_APOSTROPHE))
@@ -1422,11 +1421,11 @@ namespace CalvoTia.ST
             {
                 ushort u = UprChar[i];
                 ushort l = LwrChar[i];
-                UprToLwr[(int)(u - BaseUprChar)] = l;
+                UprToLwr[u - BaseUprChar] = l;
                 LwrToUpr[l - BaseLwrChar] = u;
                 // Dictionary codes start at 1, and DictToLwr[0] stays 0.
                 LwrToDict[l - BaseLwrChar] = (byte)(i + 1);
-                DictToLwr[i + 1] = (ushort)l;
+                DictToLwr[i + 1] = l;
             }
             return true;
         }
@@ -1491,7 +1490,7 @@ namespace CalvoTia.ST
                 J = CurWord[i];
                 if (J <= StSize)
                 {
-                    outChar = (System.Char)DictToLwr[(System.Int32)J];
+                    outChar = (System.Char)DictToLwr[J];
                     OutWord[j] = outChar;
                     // Output is capped at ST_MAX_WORD_LEN characters. Later characters overwrite
                     // the last slot.
@@ -1504,7 +1503,7 @@ namespace CalvoTia.ST
                     // so the letter is DictToLwr[6].
                     k = (System.Int32)((J - 1) / StSize);
                     K = (System.UInt32)(J - k * StSize);
-                    OutWord[j] = (char)DictToLwr[(System.Int32)K];
+                    OutWord[j] = (char)DictToLwr[K];
                     if (j < ST_MAX_WORD_LEN) j++;
                 }
             }
@@ -1654,9 +1653,9 @@ namespace CalvoTia.ST
             System.Int32 cp;
             if ((cp = AuxList.IndexOf(s)) < 0) return false;
             System.Int32 blen = 0;
-            while (AuxList[(System.Int32)(cp + WordLen + blen)] != ',')
+            while (AuxList[cp + WordLen + blen] != ',')
                 blen++;
-            StReplace = AuxList.Substring((System.Int32)(cp + WordLen), blen);
+            StReplace = AuxList.Substring(cp + WordLen, blen);
             // Only a non-empty replacement sets ST_REPLACE. An empty one means the word is to be
             // ignored.
             if (blen != 0)
@@ -1740,7 +1739,7 @@ namespace CalvoTia.ST
             System.Int32 WordLen = CurWord.Length;
             System.Int32 NewWordLen = NewWord.Length;
             // Only the token at WordIndex is replaced, not other occurrences in the line.
-            System.String NewLine = line.Substring(0, WordIndex) + NewWord + line.Substring((System.Int32)(WordIndex + WordLen));
+            System.String NewLine = line.Substring(0, WordIndex) + NewWord + line.Substring(WordIndex + WordLen);
             if (WordLen != NewWordLen)
             {
                 // Replacing "teh" (3) with "there" (5) gives delta 2, so both the line length and
@@ -1925,8 +1924,7 @@ namespace CalvoTia.ST
                 {
                     return false;
                 }
-                var timestamp = System.DateTime.Now.ToString();
-                sw.Write(timestamp);
+                sw.Write(System.DateTime.Now.ToString());
                 sw.Write(" --> ");
                 sw.WriteLine(str);
                 sw.Close();
@@ -1984,7 +1982,7 @@ namespace CalvoTia.ST
         private int ResetUintFlag(ref int flags, int flag)
         {
             // Clears the given bits and leaves the others as they were.
-            return flags = flags & ~((int)flag);
+            return flags = flags & ~flag;
         }
     }
 }

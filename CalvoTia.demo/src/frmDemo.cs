@@ -24,8 +24,7 @@ namespace CalvoTia.demo {
     /// Runs the form until its window closes, then returns 0.
     /// </summary>
     public static int Main(string[] args) {
-      frmDemo fD = new frmDemo();
-      Application.Run(fD);
+      Application.Run(new frmDemo());
       return 0;
       }
 
@@ -161,7 +160,7 @@ namespace CalvoTia.demo {
     /// 64 into a bool that is true for any non-zero result.
     /// </summary>
     private bool True(int val) {
-      return (val == 0) ? false : true;
+      return val != 0;
       }
 
     /// <summary>
